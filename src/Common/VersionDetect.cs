@@ -1,0 +1,73 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using System.Net;
+using System.IO;
+
+namespace CybeDor.Common
+{
+    class VersionDetect
+    {
+        /// <summary>
+        /// Created on first use of the class, so the web request runs then and blocks that thread
+        /// until it completes or fails.
+        /// </summary>
+        protected static VersionDetect versionDetect = new VersionDetect();
+
+        public string availableVersion = "";
+
+        /// <summary>
+        /// Any failure (network, HTTP error, cast) is swallowed and leaves availableVersion empty,
+        /// so the title shows no hint.
+        /// </summary>
+        protected VersionDetect()
+        {
+            try
+            {
+                System.Net.HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create("https://updates.example/integration/tree/version.php");
+                
+                System.Net.HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                Stream receiveStream = httpWebResponse.GetResponseStream();
+                System.Text.StringBuilder builder = new System.Text.StringBuilder();
+                Byte[] bytesRead = new Byte[8192];
+                string strWebPageContent = "";
+
+                int byteCnt = 0;
+                do
+                {
+                    byteCnt = receiveStream.Read(bytesRead, 0, bytesRead.Length);
+                    if (byteCnt != 0)
+                    {
+                        // Decoded chunk by chunk as ASCII; this is safe across reads only because
+                        // ASCII is one byte per character.
+                        strWebPageContent = System.Text.Encoding.ASCII.GetString(bytesRead, 0, byteCnt);
+                        builder.Append(strWebPageContent);
+                    }
+                } while (byteCnt > 0);
+
+                // Trim() already strips newlines; the extra Trim only matters if whitespace
+                // handling differs.
+                availableVersion = builder.ToString().Trim().Trim(new char[] { '\n', '\r' });
+            }
+            catch (System.Exception)
+            {
+            }
+        }
+
+        public static VersionDetect GetInstance()
+        {
+            return versionDetect;
+        }
+
+        public void UpdateCaption(Form form, String applicationName, String currentVersion)
+        {
+            form.Text = applicationName + " v" + currentVersion;
+            // Skipped when the check failed or returned nothing; any text difference, even older,
+            // counts as newer.
+            if (currentVersion != availableVersion && availableVersion.Length > 0)
+            {
+                form.Text = form.Text + " (Get v" + availableVersion + " from http://updates.example)";
+            }
+        }
+    }
+}
