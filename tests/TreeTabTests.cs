@@ -13,11 +13,18 @@ public class TreeTabTests
     {
         Form form = new Form();
         TabControl tabs = new TabControl();
+        tabs.Dock = DockStyle.Fill;
         form.Controls.Add(tabs);
         TreeTab tab = new TreeTab("Untitled");
         tabs.TabPages.Add(tab);
         form.Show();
         return tab;
+    }
+
+    /// <summary>Clicks an item of the tree's context menu, as a user does.</summary>
+    static void Click(TreeTab tab, string item)
+    {
+        tab.GetTree().ContextMenuStrip.Items[item].PerformClick();
     }
 
     /// <summary>The nodes as text, children in brackets: "r[a[a1],b]".</summary>
@@ -97,5 +104,116 @@ public class TreeTabTests
         string html = (string) typeof(TreeTab).GetMethod("GetHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, null);
         Assert.Contains("<ul><li>r &amp; &lt;s&gt;</li><ul><li>c</li><ul></ul></ul></ul>", html);
         Assert.DoesNotContain("second root", html);
+    }
+
+    [Fact]
+    public void DeleteUndoAndRedoRestoreTheTree()
+    {
+        TreeTab tab = NewTab();
+        TreeView tree = tab.GetTree();
+        TreeNode root = tree.Nodes.Add("r");
+        TreeNode a = root.Nodes.Add("a");
+        root.Nodes.Add("b");
+
+        tree.SelectedNode = root;
+        Click(tab, "addChildToolStripMenuItem");
+        tree.SelectedNode = a;
+        Click(tab, "deleteNodeToolStripMenuItem");
+        Assert.Equal("r[b,Enter name]", Outline(tree.Nodes));
+
+        tab.Undo();
+        Assert.Equal("r[a,b,Enter name]", Outline(tree.Nodes));
+        tab.Redo();
+        Assert.Equal("r[b,Enter name]", Outline(tree.Nodes));
+        tab.Undo();
+        tab.Undo();
+        Assert.Equal("r[a,b]", Outline(tree.Nodes));
+
+        tree.SelectedNode = a;
+        Click(tab, "addChildToolStripMenuItem");
+        Assert.Empty(tab.redoStack);
+        Assert.Equal("r[a[Enter name],b]", Outline(tree.Nodes));
+    }
+
+    [Fact]
+    public void UndoAndRedoOfARename()
+    {
+        TreeTab tab = NewTab();
+        TreeView tree = tab.GetTree();
+        TreeNode node = tree.Nodes.Add("old");
+        tree.SelectedNode = node;
+
+        Click(tab, "renameSelectedToolStripMenuItem");
+        foreach (Control control in tree.Controls)
+        {
+            control.Text = "new";
+        }
+        node.EndEdit(false);
+        Assert.Equal("new", node.Text);
+
+        tab.Undo();
+        Assert.Equal("old", node.Text);
+        tab.Redo();
+        Assert.Equal("new", node.Text);
+    }
+
+    [Fact]
+    public void MoveUpAndDownAndTheirUndo()
+    {
+        TreeTab tab = NewTab();
+        TreeView tree = tab.GetTree();
+        TreeNode root = tree.Nodes.Add("r");
+        root.Nodes.Add("a");
+        TreeNode b = root.Nodes.Add("b");
+        b.Nodes.Add("b1");
+        root.Nodes.Add("c");
+
+        tree.SelectedNode = b;
+        Click(tab, "moveUpItem");
+        Assert.Equal("r[b[b1],a,c]", Outline(tree.Nodes));
+        tab.Undo();
+        Assert.Equal("r[a,b[b1],c]", Outline(tree.Nodes));
+
+        tree.SelectedNode = b;
+        Click(tab, "moveDownItem");
+        Assert.Equal("r[a,c,b[b1]]", Outline(tree.Nodes));
+        tab.Undo();
+        Assert.Equal("r[a,b[b1],c]", Outline(tree.Nodes));
+    }
+
+    /// <summary>Drops the node on the target, x pixels from the left of the tree, as the tree raises it.</summary>
+    static void Drop(TreeTab tab, TreeNode dragged, TreeNode target, int x)
+    {
+        TreeView tree = tab.GetTree();
+        typeof(TreeTab).GetField("dragged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tab, dragged);
+        System.Drawing.Point screen = tree.PointToScreen(new System.Drawing.Point(x, target.Bounds.Y + target.Bounds.Height / 2));
+        DragEventArgs args = new DragEventArgs(null, 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move);
+        typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { args });
+    }
+
+    [Fact]
+    public void DragAndDropMovesAsFirstChildOrNextSiblingAndUndoes()
+    {
+        TreeTab tab = NewTab();
+        TreeView tree = tab.GetTree();
+        TreeNode root = tree.Nodes.Add("r");
+        TreeNode a = root.Nodes.Add("a");
+        TreeNode a1 = a.Nodes.Add("a1");
+        TreeNode b = root.Nodes.Add("b");
+        TreeNode c = root.Nodes.Add("c");
+        tree.ExpandAll();
+
+        Drop(tab, c, a, a.Bounds.Right + 20);
+        Assert.Equal("r[a[c,a1],b]", Outline(tree.Nodes));
+        tab.Undo();
+        Assert.Equal("r[a[a1],b,c]", Outline(tree.Nodes));
+
+        Drop(tab, a, b, b.Bounds.X + 2);
+        Assert.Equal("r[b,a[a1],c]", Outline(tree.Nodes));
+        tab.Undo();
+        Assert.Equal("r[a[a1],b,c]", Outline(tree.Nodes));
+
+        Drop(tab, a, a1, a1.Bounds.X + 2);
+        Assert.Equal("r[a[a1],b,c]", Outline(tree.Nodes));
     }
 }

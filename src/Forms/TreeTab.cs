@@ -155,7 +155,7 @@ namespace CybeDor.Forms
 			redoStack.Clear();
 			// The undo entry is created while the node is still attached to the tree.
 			undoStack.Add(new UndoRemoveNode(node));
-			GetTree().Nodes.Remove(node);
+			node.Remove();
 		}
 
 		private void tree_AfterLabelEdit(object sender, System.Windows.Forms.NodeLabelEditEventArgs e)
@@ -823,7 +823,7 @@ namespace CybeDor.Forms
 			
 			// Removal happens last so that the original is still attached when the undo entry is
 			// built.
-			tree.Nodes.Remove(dragged);
+			dragged.Remove();
 			tree.Invalidate();
 		  }
 			// The drag state is reset even when the drop hits no node, so later MouseMove and
@@ -1013,7 +1013,7 @@ namespace CybeDor.Forms
 				redoStack.Clear();
 				undoStack.Add(new UndoMoveNode(clonedNode, currentNode));
 			
-				tree.Nodes.Remove(currentNode);
+				currentNode.Remove();
 				tree.SelectedNode = clonedNode;
 				tree.Invalidate();
 			}
@@ -1045,7 +1045,7 @@ namespace CybeDor.Forms
 				redoStack.Clear();
 				undoStack.Add(new UndoMoveNode(clonedNode, currentNode));
 			
-				tree.Nodes.Remove(currentNode);
+				currentNode.Remove();
 				tree.SelectedNode = clonedNode;
 				tree.Invalidate();
 			}

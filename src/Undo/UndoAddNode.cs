@@ -21,7 +21,7 @@ namespace CybeDor.Undo
             UndoRemoveNode retVal = new UndoRemoveNode(node);
 
             // Remove new node
-            node.TreeView.Nodes.Remove(node);
+            node.Remove();
 
             return retVal;
         }

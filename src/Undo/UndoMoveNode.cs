@@ -44,7 +44,7 @@ namespace CybeDor.Undo
             UndoMoveNode retVal = new UndoMoveNode(removedNode, addedNode);
 
             // Remove new node
-            addedNode.TreeView.Nodes.Remove(addedNode);
+            addedNode.Remove();
 
             return retVal;
         }
