@@ -27,10 +27,13 @@ namespace CybeDor.Forms
 				new ToolStripMenuItem("&Print", null, new EventHandler(printItem_Click)),
 				new ToolStripSeparator(),
 				new ToolStripMenuItem("E&xit", null, new EventHandler(exitItem_Click))});
+			// Mono's constructor ignores shortcut keys, so they are set on the items.
+			ToolStripMenuItem undoItem = new ToolStripMenuItem("&Undo", null, new EventHandler(undoItem_Click));
+			undoItem.ShortcutKeys = Keys.Control | Keys.Z;
+			ToolStripMenuItem redoItem = new ToolStripMenuItem("&Redo", null, new EventHandler(redoItem_Click));
+			redoItem.ShortcutKeys = Keys.Control | Keys.Y;
 			ToolStripMenuItem editMenu = new ToolStripMenuItem("&Edit");
-			editMenu.DropDownItems.AddRange(new ToolStripItem[] {
-				new ToolStripMenuItem("&Undo", null, new EventHandler(undoItem_Click), Keys.Control | Keys.Z),
-				new ToolStripMenuItem("&Redo", null, new EventHandler(redoItem_Click), Keys.Control | Keys.Y)});
+			editMenu.DropDownItems.AddRange(new ToolStripItem[] { undoItem, redoItem });
 			menu.Items.AddRange(new ToolStripItem[] { fileMenu, editMenu });
 
 			tabControl = new TabControl();
