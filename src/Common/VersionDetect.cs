@@ -24,7 +24,7 @@ namespace CybeDor.Common
         {
             try
             {
-                System.Net.HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create("https://updates.example/integration/tree/version.php");
+                System.Net.HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["VersionUrl"]);
                 
                 System.Net.HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 Stream receiveStream = httpWebResponse.GetResponseStream();
