@@ -9,7 +9,7 @@ using Xunit;
 public class VersionDetectTests
 {
     /// <summary>
-    /// The caption that a new check gives a form, as the main window asks for it, while the
+    /// The caption that the check gives a form, as the main window asks for it, while the
     /// listener answers the check with the served text (null: nothing answers).
     /// </summary>
     static string Caption(HttpListener listener, string served)
@@ -24,10 +24,21 @@ public class VersionDetectTests
                 context.Response.Close();
             }, null);
         }
-        VersionDetect versionDetect = (VersionDetect) Activator.CreateInstance(typeof(VersionDetect), true);
+        // A domain of its own runs a new check on the class's first use and reads the test's
+        // App.config afresh: under the test host, this domain's settings come up empty once
+        // System.Web (Print's HTML encoding) has been used.
+        AppDomain domain = AppDomain.CreateDomain("caption", null, AppDomain.CurrentDomain.SetupInformation);
+        domain.DoCallBack(UpdateCaption);
+        string caption = (string) domain.GetData("caption");
+        AppDomain.Unload(domain);
+        return caption;
+    }
+
+    static void UpdateCaption()
+    {
         Form form = new Form();
-        versionDetect.UpdateCaption(form, "CybeDor", MainForm.Version);
-        return form.Text;
+        VersionDetect.GetInstance().UpdateCaption(form, "CybeDor", MainForm.Version);
+        AppDomain.CurrentDomain.SetData("caption", form.Text);
     }
 
     [Fact]
