@@ -11,6 +11,7 @@ namespace CybeDor.Forms
 	public class MainForm : Form
 	{
 		public const string Version = "1.0";
+		private const string FileFilter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
 
 		private TabControl tabControl;
 
@@ -69,7 +70,7 @@ namespace CybeDor.Forms
 		private void openItem_Click(object sender, EventArgs e)
 		{
 			OpenFileDialog dialog = new OpenFileDialog();
-			dialog.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
+			dialog.Filter = FileFilter;
 			if (dialog.ShowDialog(this) == DialogResult.OK)
 			{
 				TreeTab tab = new TreeTab(dialog.FileName);
@@ -94,7 +95,7 @@ namespace CybeDor.Forms
 		private void saveAsItem_Click(object sender, EventArgs e)
 		{
 			SaveFileDialog dialog = new SaveFileDialog();
-			dialog.Filter = "XML files (*.xml)|*.xml|All files (*.*)|*.*";
+			dialog.Filter = FileFilter;
 			if (CurrentTab() != null && dialog.ShowDialog(this) == DialogResult.OK)
 			{
 				CurrentTab().filename = dialog.FileName;
