@@ -45,13 +45,14 @@ public class TreeTabTests
         TreeNode root = tab.GetTree().Nodes.Add("r & <s>");
         root.Nodes.Add("a").Nodes.Add("a1");
         root.Nodes.Add("b");
+        root.Nodes.Add("").Nodes.Add("e1");
         tab.filename = Path.GetTempFileName();
         tab.SaveFile();
 
         TreeTab loaded = NewTab();
         loaded.filename = tab.filename;
         loaded.LoadFile();
-        Assert.Equal("r & <s>[a[a1],b]", Outline(loaded.GetTree().Nodes));
+        Assert.Equal("r & <s>[a[a1],b,[e1]]", Outline(loaded.GetTree().Nodes));
         Assert.Equal(tab.filename, tab.Text);
     }
 
@@ -91,6 +92,13 @@ public class TreeTabTests
         tree.SelectedNode = a;
         tab.PasteClipboardAsSibling();
         Assert.Equal("r[x & <y>[a1],x & <y>[a1],b[x & <y>[a1]]]", Outline(tree.Nodes));
+
+        // The text of a saved file starts with its declaration.
+        Clipboard.SetText("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><n>s<n>s1</n></n>");
+        tree.SelectedNode = b;
+        tab.PasteClipboard();
+        tab.PasteClipboardAsSibling();
+        Assert.Equal("r[x & <y>[a1],x & <y>[a1],b[x & <y>[a1],s[s1]],s[s1]]", Outline(tree.Nodes));
     }
 
     [Fact]
@@ -104,6 +112,9 @@ public class TreeTabTests
         string html = (string) typeof(TreeTab).GetMethod("GetHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, null);
         Assert.Contains("<ul><li>r &amp; &lt;s&gt;</li><ul><li>c</li><ul></ul></ul></ul>", html);
         Assert.DoesNotContain("second root", html);
+
+        string empty = (string) typeof(TreeTab).GetMethod("GetHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(NewTab(), null);
+        Assert.Contains("<body><ul></ul></body>", empty);
     }
 
     [Fact]

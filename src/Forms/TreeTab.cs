@@ -276,14 +276,14 @@ namespace CybeDor.Forms
 				// added.
 				if (tree.SelectedNode != null)
 				{
-					TreeNode newTN = BuildTreeViewFromXmlTree(doc.ChildNodes[0], doc, tree.SelectedNode, tree.SelectedNode, false);
+					TreeNode newTN = BuildTreeViewFromXmlTree(doc.DocumentElement, doc, tree.SelectedNode, tree.SelectedNode, false);
 					redoStack.Clear();
 					undoStack.Add(new UndoAddNode(newTN));
 					newTN.EnsureVisible();
 				}
 				else if (tree.Nodes.Count == 0)
 				{
-					TreeNode newTN = BuildTreeViewFromXmlTree(doc.ChildNodes[0], doc, null, null, false);
+					TreeNode newTN = BuildTreeViewFromXmlTree(doc.DocumentElement, doc, null, null, false);
 					redoStack.Clear();
 					undoStack.Add(new UndoAddNode(newTN));
 					newTN.EnsureVisible();
@@ -311,7 +311,7 @@ namespace CybeDor.Forms
 			
 				if (tree.SelectedNode != null && tree.SelectedNode.Parent != null)
 				{
-					TreeNode newTN = BuildTreeViewFromXmlTree(doc.ChildNodes[0], doc, tree.SelectedNode, tree.SelectedNode, true);
+					TreeNode newTN = BuildTreeViewFromXmlTree(doc.DocumentElement, doc, tree.SelectedNode, tree.SelectedNode, true);
 					redoStack.Clear();
 					undoStack.Add(new UndoAddNode(newTN));
 					newTN.EnsureVisible();
@@ -359,6 +359,12 @@ namespace CybeDor.Forms
 			else
 			{
 				nodeList = parentXmlNode.ChildNodes;
+			}
+			// A node with an empty name is saved as an element without text. It gets an empty text
+			// node, so that it still becomes a tree node with its children below it.
+			if (parentXmlNode != null && parentXmlNode.SelectSingleNode("text()") == null)
+			{
+				parentXmlNode.PrependChild(doc.CreateTextNode(""));
 			}
 
 			// Look for text, it'll come first, do all text nodes first
@@ -956,10 +962,10 @@ namespace CybeDor.Forms
 		/// formatted according to the font of the current tree view.</returns>
 		protected string GetHtml()
 		{
-			// Only the first root and its subtree are listed. An empty tree has no Nodes[0].
+			// Only the first root and its subtree are listed. An empty tree gives an empty list.
 			return "<html><style type=\"text/css\">body {font-family: \""	+ GetTree().Font.Name +
 				"\";}</style><body><ul>" +
-				GetItemHtml(GetTree().Nodes[0]) + 
+				(GetTree().Nodes.Count > 0 ? GetItemHtml(GetTree().Nodes[0]) : "") + 
 				"</ul></body></html>";
 		}
 
