@@ -555,6 +555,7 @@ namespace CybeDor.Forms
 			this.tree.AllowDrop = true;
 			this.tree.ContextMenuStrip = this.treeContextMenu;
 			this.tree.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.tree.DrawMode = System.Windows.Forms.TreeViewDrawMode.OwnerDrawText;
 			this.tree.HideSelection = false;
 			this.tree.HotTracking = true;
 			this.tree.LabelEdit = true;
@@ -871,6 +872,8 @@ namespace CybeDor.Forms
 					10F, 10F);
 				e.Graphics.FillRectangle(Brushes.Black, rect1);
 			}
+			// The node's text is then drawn as usual.
+			e.DrawDefault = true;
 		}
 		#endregion
 
