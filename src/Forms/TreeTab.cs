@@ -747,6 +747,12 @@ namespace CybeDor.Forms
 			// The event args are passed as the drag data, but the drop reads the dragged field
 			// instead.
 			DoDragDrop(e,DragDropEffects.Move);
+			// The drag has ended, dropped, refused or cancelled. Its state is reset, so that a later
+			// drag from elsewhere is not taken for it and no marker or tooltip is left behind.
+			dragged = null;
+			destinationNode = null;
+			toolTip.Hide(this);
+			tree.Invalidate();
 		}
 
 		// When something is dragged into this tree
