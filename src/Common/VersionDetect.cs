@@ -22,11 +22,12 @@ namespace CybeDor.Common
         /// </summary>
         protected VersionDetect()
         {
+            System.Net.HttpWebResponse httpWebResponse = null;
             try
             {
                 System.Net.HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["VersionUrl"]);
                 
-                System.Net.HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+                httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 Stream receiveStream = httpWebResponse.GetResponseStream();
                 System.Text.StringBuilder builder = new System.Text.StringBuilder();
                 Byte[] bytesRead = new Byte[8192];
@@ -51,6 +52,14 @@ namespace CybeDor.Common
             }
             catch (System.Exception)
             {
+            }
+            finally
+            {
+                // Closing the response also closes its stream and releases the connection.
+                if (httpWebResponse != null)
+                {
+                    httpWebResponse.Close();
+                }
             }
         }
 
