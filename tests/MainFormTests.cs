@@ -34,6 +34,8 @@ public class MainFormTests
         saved.GetTree().Nodes.Add("r");
         saved.filename = Path.GetTempFileName();
         MenuItem(form, "&Save").PerformClick();
+        // The user last clicked into the tree of the tab that is closed.
+        form.ActiveControl = saved.GetTree();
 
         // Answers "No" to the question whether to close the changed tab.
         Timer answer = new Timer();

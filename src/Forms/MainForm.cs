@@ -107,6 +107,8 @@ namespace CybeDor.Forms
 		{
 			if (CurrentTab() != null && CurrentTab().IsTabReadyToClose())
 			{
+				// Under Mono, removing the selected tab while its tree has the focus throws.
+				tabControl.Focus();
 				tabControl.TabPages.Remove(CurrentTab());
 			}
 		}
@@ -152,6 +154,8 @@ namespace CybeDor.Forms
 					tab.MarkForClosing();
 				}
 			}
+			// As in Close, the focus leaves the tabs before they are removed.
+			tabControl.Focus();
 			for (int i = tabControl.TabPages.Count - 1; i >= 0; i--)
 			{
 				if (((TreeTab) tabControl.TabPages[i]).IsMarkedForClosing())
