@@ -109,11 +109,12 @@ public class TreeTabTests
         root.Nodes.Add("c");
         tab.GetTree().Nodes.Add("second root");
 
-        string html = (string) typeof(TreeTab).GetMethod("GetHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab, null);
+        MethodInfo getHtml = typeof(TreeTab).GetMethod("GetHtml", BindingFlags.NonPublic | BindingFlags.Instance);
+        string html = (string) getHtml.Invoke(tab, null);
         Assert.Contains("<ul><li>r &amp; &lt;s&gt;</li><ul><li>c</li><ul></ul></ul></ul>", html);
         Assert.DoesNotContain("second root", html);
 
-        string empty = (string) typeof(TreeTab).GetMethod("GetHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(NewTab(), null);
+        string empty = (string) getHtml.Invoke(NewTab(), null);
         Assert.Contains("<body><ul></ul></body>", empty);
     }
 
