@@ -868,13 +868,13 @@ namespace CybeDor.Forms
 			}
 			// The client width is used instead of the node's bounds, so the selection colour fills
 			// the whole row.
-			RectangleF rect = new RectangleF((float) e.Bounds.X, (float) e.Bounds.Y, (float) this.ClientRectangle.Width, 
-				(float) e.Bounds.Height);
+			RectangleF rect = new RectangleF(e.Bounds.X, e.Bounds.Y, this.ClientRectangle.Width, 
+				e.Bounds.Height);
 			e.Graphics.FillRectangle(rowColor, rect);
 			// A 10 by 10 black box marks the top-left of the current drop target.
 			if (destinationNode != null)
 			{
-				RectangleF rect1 = new RectangleF((float) destinationNode.Bounds.X, (float) destinationNode.Bounds.Y,
+				RectangleF rect1 = new RectangleF(destinationNode.Bounds.X, destinationNode.Bounds.Y,
 					10F, 10F);
 				e.Graphics.FillRectangle(Brushes.Black, rect1);
 			}
