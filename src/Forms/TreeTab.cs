@@ -77,18 +77,18 @@ namespace CybeDor.Forms
 
 		private void treeContextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			bool selectedNode = (GetTree().SelectedNode != null);
-			bool hasParent = (selectedNode && GetTree().SelectedNode.Parent != null);
-			renameSelectedToolStripMenuItem.Enabled = selectedNode;
-			deleteNodeToolStripMenuItem.Enabled = selectedNode;
-			cutToolStripMenuItem.Enabled = selectedNode;
-			copyToolStripMenuItem.Enabled = selectedNode;
-			pasteToolStripMenuItem.Enabled = selectedNode && Clipboard.ContainsText();
+			bool hasSelectedNode = (GetTree().SelectedNode != null);
+			bool hasParent = (hasSelectedNode && GetTree().SelectedNode.Parent != null);
+			renameSelectedToolStripMenuItem.Enabled = hasSelectedNode;
+			deleteNodeToolStripMenuItem.Enabled = hasSelectedNode;
+			cutToolStripMenuItem.Enabled = hasSelectedNode;
+			copyToolStripMenuItem.Enabled = hasSelectedNode;
+			pasteToolStripMenuItem.Enabled = hasSelectedNode && Clipboard.ContainsText();
 			// Pasting as a sibling inserts into the parent's collection, so root nodes are
 			// excluded.
 			pasteAsSiblingtoolStripMenuItem.Enabled = hasParent && Clipboard.ContainsText();
 
-			if (selectedNode)
+			if (hasSelectedNode)
 			{
 				addChildToolStripMenuItem.Text = "&Add Child for \"" + GetTree().SelectedNode.Text + "\"";
 				renameSelectedToolStripMenuItem.Text = "&Rename \"" + GetTree().SelectedNode.Text + "\"";
@@ -224,9 +224,9 @@ namespace CybeDor.Forms
 			}
 
 			// Go through the parent tree node's children and add them
-			foreach (TreeNode childParentNode in parentTreeNode.Nodes)
+			foreach (TreeNode childTreeNode in parentTreeNode.Nodes)
 			{
-				BuildXmlTreeFromTreeView(childParentNode, doc, node);
+				BuildXmlTreeFromTreeView(childTreeNode, doc, node);
 			}
 		}
 
@@ -993,9 +993,9 @@ namespace CybeDor.Forms
 			// <li>A</li><ul><li>B</li><ul></ul></ul>.
 			string html = "<li>" + HttpUtility.HtmlEncode(parentTreeNode.Text) + "</li><ul>";
 
-			foreach (TreeNode childParentNode in parentTreeNode.Nodes)
+			foreach (TreeNode childTreeNode in parentTreeNode.Nodes)
 			{
-				html += GetItemHtml(childParentNode);
+				html += GetItemHtml(childTreeNode);
 			}
 			html += "</ul>";
 			return html;
