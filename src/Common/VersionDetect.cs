@@ -30,19 +30,17 @@ namespace CybeDor.Common
                 httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 Stream receiveStream = httpWebResponse.GetResponseStream();
                 System.Text.StringBuilder builder = new System.Text.StringBuilder();
-                Byte[] bytesRead = new Byte[8192];
-                string strWebPageContent = "";
+                Byte[] buffer = new Byte[8192];
 
                 int byteCnt = 0;
                 do
                 {
-                    byteCnt = receiveStream.Read(bytesRead, 0, bytesRead.Length);
+                    byteCnt = receiveStream.Read(buffer, 0, buffer.Length);
                     if (byteCnt != 0)
                     {
                         // Decoded chunk by chunk as ASCII; this is safe across reads only because
                         // ASCII is one byte per character.
-                        strWebPageContent = System.Text.Encoding.ASCII.GetString(bytesRead, 0, byteCnt);
-                        builder.Append(strWebPageContent);
+                        builder.Append(System.Text.Encoding.ASCII.GetString(buffer, 0, byteCnt));
                     }
                 } while (byteCnt > 0);
 
