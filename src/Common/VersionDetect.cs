@@ -44,9 +44,8 @@ namespace CybeDor.Common
                     }
                 } while (byteCnt > 0);
 
-                // Trim() already strips newlines; the extra Trim only matters if whitespace
-                // handling differs.
-                availableVersion = builder.ToString().Trim().Trim(new char[] { '\n', '\r' });
+                // Trim() also strips the newline that ends the served text.
+                availableVersion = builder.ToString().Trim();
             }
             catch (System.Exception)
             {
