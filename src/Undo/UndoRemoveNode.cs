@@ -34,9 +34,7 @@ namespace CybeDor.Undo
             }
 
             // Undoing this reinsertion removes the node again.
-            UndoAddNode retVal = new UndoAddNode(node);
-
-            return retVal;
+            return new UndoAddNode(node);
         }
     }
 }
